@@ -7,7 +7,6 @@ using Resto.Front.Api.CarsInfoPlugin.DataStorage;
 using Resto.Front.Api.CarsInfoPlugin.Properties;
 using Resto.Front.Api.CarsInfoPlugin.UI;
 using Resto.Front.Api.Data.Cheques;
-using Resto.Front.Api.Data.Common;
 using Resto.Front.Api.Data.Documents;
 using Resto.Front.Api.TalnotixFiscalDriverPlugin.Helpers;
 using Resto.Front.Api.UI;
