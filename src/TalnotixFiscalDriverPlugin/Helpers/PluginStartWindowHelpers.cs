@@ -10,7 +10,6 @@ namespace Resto.Front.Api.TalnotixFiscalDriverPlugin.Helpers
 {
     internal static class PluginStartWindowHelpers
     {
-        private static ItemsList _itemsList;
         private static Thread _thread;
         private static CancellationTokenSource _cancellationTokenSource;
 
@@ -26,13 +25,13 @@ namespace Resto.Front.Api.TalnotixFiscalDriverPlugin.Helpers
             // pressed the button is not used as the WPF UI thread.
             _thread = new Thread(() =>
             {
-                _itemsList = new ItemsList { ShowActivated = true };
-                _itemsList.Closed += delegate { _cancellationTokenSource.Cancel(); };
+                var itemsList = new ItemsList { ShowActivated = true };
+                itemsList.Closed += delegate { _cancellationTokenSource.Cancel(); };
 
                 // Raising the window to the front is queued through the new thread's dispatcher
                 // before the modal loop starts.
-                Dispatcher.CurrentDispatcher.Invoke(new Action(() => { PutWindowForeground(_itemsList); }));
-                _itemsList.ShowDialog();
+                Dispatcher.CurrentDispatcher.Invoke(new Action(() => { PutWindowForeground(itemsList); }));
+                itemsList.ShowDialog();
 
                 // Shutting the dispatcher down after the dialog returns lets the thread end, which
                 // is what Join waits for.
