@@ -17,7 +17,7 @@ namespace System.Data.SqlServerCe
 
         public override string ConnectionString { get => Inner.ConnectionString; set => Inner.ConnectionString = value; }
         public override string Database => Inner.Database;
-        public override string DataSource => (string)new DbConnectionStringBuilder { ConnectionString = ConnectionString }["Data Source"];
+        public override string DataSource => Inner.DataSource;
         public override string ServerVersion => Inner.ServerVersion;
         public override ConnectionState State => Inner.State;
 
