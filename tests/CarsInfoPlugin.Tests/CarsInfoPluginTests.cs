@@ -16,10 +16,8 @@ namespace Resto.Front.Api.CarsInfoPlugin.Tests
         /// </summary>
         private static (TransportEntity transport, DriverEntity driver) Choose(string brand, string registrationId, string firstName, string lastName)
         {
-            var transport = new TransportEntity { Brand = brand, RegistrationId = registrationId };
-            var driver = new DriverEntity { FirstName = firstName, LastName = lastName };
-            Storage.Instance.InsertOrUpdate(transport);
-            Storage.Instance.InsertOrUpdate(driver);
+            var transport = StorageTests.AddTransport(brand, registrationId);
+            var driver = StorageTests.AddDriver(firstName, lastName);
             PluginStartWindowHelpers.SelectedTransport = transport;
             PluginStartWindowHelpers.SelectedDriver = driver;
             return (transport, driver);

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using Resto.Front.Api.CarsInfoPlugin.DataStorage;
 using Xunit;
 
@@ -10,14 +9,14 @@ namespace Resto.Front.Api.CarsInfoPlugin.Tests
     {
         private readonly string dataFolder = TestDataFolder.Path;
 
-        private static TransportEntity AddTransport(string brand, string registrationId)
+        internal static TransportEntity AddTransport(string brand, string registrationId)
         {
             var transport = new TransportEntity { Brand = brand, RegistrationId = registrationId };
             Storage.Instance.InsertOrUpdate(transport);
             return transport;
         }
 
-        private static DriverEntity AddDriver(string firstName, string lastName)
+        internal static DriverEntity AddDriver(string firstName, string lastName)
         {
             var driver = new DriverEntity { FirstName = firstName, LastName = lastName };
             Storage.Instance.InsertOrUpdate(driver);
