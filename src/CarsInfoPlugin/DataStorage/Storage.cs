@@ -108,11 +108,11 @@ internal class Storage
         }
     }
 
-    internal DriverEntity GetDriver(Guid drivertId)
+    internal DriverEntity GetDriver(Guid driverId)
     {
         using (var dataContext = GetDataContext())
         {
-            return dataContext.GetDriver(drivertId);
+            return dataContext.GetDriver(driverId);
         }
     }
 

@@ -10,7 +10,7 @@ namespace Resto.Front.Api.CarsInfoPlugin.UI
     public partial class ItemsList : Window
     {
         private const string DriverGridName = "gr_DriverData";
-        private const string TranspotGridName = "gr_TransportData";
+        private const string TransportGridName = "gr_TransportData";
 
         #region Transport Events
 
@@ -120,13 +120,13 @@ namespace Resto.Front.Api.CarsInfoPlugin.UI
 
         #endregion
 
-        #region GUI Elemennets
+        #region GUI Elements
 
         /// <summary>
         /// Elements are looked up by name on every access; the result is null if a name does not
         /// match the XAML.
         /// </summary>
-        private Grid TransportGrid => ElementByName<Grid>(TranspotGridName);
+        private Grid TransportGrid => ElementByName<Grid>(TransportGridName);
 
         private ListBox TransportList => ElementByName<ListBox>(nameof(lb_TransportList));
 
