@@ -15,7 +15,7 @@ namespace Resto.Front.Api.CarsInfoPlugin.Helpers
 /// </summary>
 internal class ItemsListEventHandler<T> where T : PluginEntity
 {
-    private Grid ItemsListGrid { get; }
+    private Grid InfoGrid { get; }
 
     private ListBox ItemsList { get; }
 
@@ -39,10 +39,10 @@ internal class ItemsListEventHandler<T> where T : PluginEntity
     /// </summary>
     public T SelectedItem => (T)ItemsList.SelectedItem;
 
-    public ItemsListEventHandler(Grid itemsListGrid, ListBox itemsList, Label itemIdLabel, TextBox firstTextBox, TextBox secondTextBox, Button btnAdd,
+    public ItemsListEventHandler(Grid infoGrid, ListBox itemsList, Label itemIdLabel, TextBox firstTextBox, TextBox secondTextBox, Button btnAdd,
         Button btnEdit, Button btnDelete, Func<IEnumerable<T>> storageCollectionGetter)
     {
-        ItemsListGrid = itemsListGrid;
+        InfoGrid = infoGrid;
         ItemsList = itemsList;
         ItemIdLabel = itemIdLabel;
         FirstTextBox = firstTextBox;
@@ -139,7 +139,7 @@ internal class ItemsListEventHandler<T> where T : PluginEntity
 
     private void CollapseInfoGrid()
     {
-        ItemsListGrid.Visibility = Visibility.Collapsed;
+        InfoGrid.Visibility = Visibility.Collapsed;
     }
 
     /// <summary>
@@ -148,7 +148,7 @@ internal class ItemsListEventHandler<T> where T : PluginEntity
     /// </summary>
     private void ShowInfoGrid(PluginEntity item = null, Func<T, (string idLabelData, string firstField, string secondField)> dataLoading = null)
     {
-        ItemsListGrid.Visibility = Visibility.Visible;
+        InfoGrid.Visibility = Visibility.Visible;
 
         if (item == null)
         {
