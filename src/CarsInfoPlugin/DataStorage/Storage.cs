@@ -228,8 +228,7 @@ internal class Storage
         Directory.CreateDirectory(StorageFolderPath);
 
         if (File.Exists(DatabaseFileFullPath)) return;
-        // Despite the name, this only creates an empty database and restores no data.
-        RecreateDatabaseAndTryRestoreDatabaseData();
+        RecreateDatabase();
     }
 
     private void PrepareEnvironment()
@@ -244,7 +243,7 @@ internal class Storage
         Log.Info("Db opened");
     }
 
-    private void RecreateDatabaseAndTryRestoreDatabaseData()
+    private void RecreateDatabase()
     {
         Log.Info("Started restoring DB");
         using (var dataContext = GetDataContext(new SqlCeConnection(connectionString)))
