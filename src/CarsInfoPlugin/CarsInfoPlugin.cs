@@ -97,7 +97,7 @@ namespace Resto.Front.Api.CarsInfoPlugin
         /// </summary>
         private void CarsInfoButtonCallback((IDocument document, IViewManager viewManager) obj)
         {
-            obj.viewManager.ChangeProgressBarMessage($"Reading cars and drivers info...");
+            obj.viewManager.ChangeProgressBarMessage("Reading cars and drivers info...");
             PluginStartWindowHelpers.StartWindow();
         }
         public void Dispose()
